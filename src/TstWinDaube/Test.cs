@@ -22,9 +22,9 @@ public class Test
         dbcon = new SQLiteConnection(sConnection);
         dbcon.Open();
 
-        IDbCommand dbcmdInsert, dbcmdSelect;
+        IDbCommand dbcmdInsert, dbcmdUpdate;
         dbcmdInsert = dbcon.CreateCommand();
-        dbcmdSelect = dbcon.CreateCommand();
+        dbcmdUpdate = dbcon.CreateCommand();
         string sql;
 
         try
@@ -76,8 +76,8 @@ public class Test
 
         start = DateTime.Now;
         sql = "BEGIN TRANSACTION";
-        dbcmdSelect.CommandText = sql;
-        dbcmdSelect.ExecuteNonQuery();
+        dbcmdUpdate.CommandText = sql;
+        dbcmdUpdate.ExecuteNonQuery();
 
         int maxUpdate = 1000;
         string _firstname;
@@ -91,21 +91,21 @@ public class Test
                 break;
 
             sql = "UPDATE employee SET firstname = firstname WHERE firstname = @firstname";
-            dbcmdSelect.CommandText = sql;
-            dbcmdSelect.Parameters.Clear();
-            AddParameter(dbcmdSelect, "@firstname", _firstname);
-            dbcmdSelect.ExecuteNonQuery();
+            dbcmdUpdate.CommandText = sql;
+            dbcmdUpdate.Parameters.Clear();
+            AddParameter(dbcmdUpdate, "@firstname", _firstname);
+            dbcmdUpdate.ExecuteNonQuery();
 
             sql = "DELETE FROM employee WHERE firstname = @firstname";
-            dbcmdSelect.CommandText = sql;
-            dbcmdSelect.ExecuteNonQuery();
+            dbcmdUpdate.CommandText = sql;
+            dbcmdUpdate.ExecuteNonQuery();
         }
-        dbcmdSelect.Parameters.Clear();
+        dbcmdUpdate.Parameters.Clear();
         reader.Close();
 
         sql = "COMMIT TRANSACTION";
-        dbcmdSelect.CommandText = sql;
-        dbcmdSelect.ExecuteNonQuery();
+        dbcmdUpdate.CommandText = sql;
+        dbcmdUpdate.ExecuteNonQuery();
 
         Console.WriteLine("Update de " + maxUpdate + " enregistrements en " + (DateTime.Now - start).ToString());
         reader.Close();
